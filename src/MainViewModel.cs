@@ -387,8 +387,9 @@ namespace MireBex
                 }
                 else
                 {
-                    // No quit here, so an unsupported uninstall display leaves the engine waiting.
+                    // Like every other unsupported action and display, this quits with the cancel code.
                     logger.Debug("Bootstrapper_DetectComplete Unsupported uninstall display.");
+                    this.ShutDownWithCancelCode();
                 }
             }
             else

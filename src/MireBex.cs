@@ -94,6 +94,7 @@ namespace MireBex
                 }
 
                 this.Engine.Quit(ERROR_SUCCESS_REBOOT_REQUIRED);
+                return;
             }
 
             BootstrapperDispatcher = Dispatcher.CurrentDispatcher;

@@ -1,0 +1,4 @@
+using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
+
+// Burn's managed host creates the bootstrapper application that this attribute names.
+[assembly: BootstrapperApplication(typeof(MireBex.MireBex))]
