@@ -109,12 +109,14 @@ namespace MireBex
 
             this.Engine.Detect();
 
-            // Without a visible UI there is no message loop, so Run quits straight after Detect.
+            // The window shows only in Passive and Full, but the message loop runs in every display,
+            // so Run waits until the window closes or an engine handler quits.
             if(this.Command.Display == Display.Passive || this.Command.Display == Display.Full)
             {
                 this.RootView.Show();
-                Dispatcher.Run();
             }
+
+            Dispatcher.Run();
 
             this.Engine.Quit(RootView.ViewModel.Status);
         }

@@ -26,6 +26,11 @@ namespace MireBex.Views.Pages.ProgressPage
 
         public ProgressPageViewModel(MainViewModel mainViewModel) : base(mainViewModel)
         {
+            if (mainViewModel == null)
+            {
+                return;
+            }
+
             // The engine raises these events from its own thread; each handler only stores values
             // and raises PropertyChanged.
             mainViewModel.Bootstrapper.Progress += Bootstrapper_Progress;
