@@ -1,6 +1,3 @@
-using Microsoft.Tools.WindowsInstallerXml.Bootstrapper;
-using NLog;
-
 namespace MireBex
 {
     /// <summary>
