@@ -209,8 +209,7 @@ namespace MireBex
             // The type is set before the view is built, so bindings on CurrentPageType change
             // first.
             this.CurrentPageType = pageType;
-            UIElement view = this.CreateView(pageType);
-            this.CurrentPageView = view;
+            this.CurrentPageView = this.CreateView(pageType);
         }
 
         private UIElement CreateView(PageType pageType)

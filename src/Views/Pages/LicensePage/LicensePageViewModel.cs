@@ -30,8 +30,7 @@ namespace MireBex.Views.Pages.LicensePage
             if (!System.IO.File.Exists(licenseFilePath))
             {
                 FlowDocument flowDocument = new FlowDocument();
-                Paragraph paragraph = new Paragraph(new Run("No license."));
-                flowDocument.Blocks.Add(paragraph);
+                flowDocument.Blocks.Add(new Paragraph(new Run("No license.")));
                 this.LicenseDocument = flowDocument;
                 return;
             }
